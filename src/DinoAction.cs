@@ -15,6 +15,7 @@ public partial class DinoAction : MonoBehaviour
 	int attackMagicTimer;
 	Vector3 destPos = new Vector3 ();
 	bool myDinoFlag;
+	DinoInfo thisDinoInfo;
 	
 	// Use this for initialization
 	void Start ()

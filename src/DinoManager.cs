@@ -31,6 +31,7 @@ public partial class DinoManager : MonoBehaviour
 	Sprite[] dinoImages;
 	int dinoIndex;
 	List<int> selectedDinoList = new List<int> ();
+	GameObject networkManager;
 	// Use this for initialization
 	void Start ()
 	{

@@ -14,6 +14,17 @@ public partial class GameManager : MonoBehaviour
     public MoveMessageCallback moveMessageCallback;
     public MagicMessageCallback magicMessageCallback;
     public Camera mainCamera;
+    public GameObject playGround;
+    public GameObject[] DinoPrefabs;
+    public GameObject attackCursorPrefab;
+    public GameObject moveCursorPrefab;
+    public GameObject magicCursorPrefab;
+    public GameObject LighteningPrefab;
+    public GameObject FireWorkPrefab;
+    public GameObject RockFallPrefab;
+
+    public Dictionary<int, DinoInfo> RunningDinos;
+    private GameObject networkManager;
 
     public Canvas playUI;
     public Canvas compassUI;
@@ -315,6 +326,51 @@ public partial class GameManager : MonoBehaviour
                 Globals.g_PlayState = PlayStateEnum.START_STATE;
             }
         }
+
+        yield return null;
+    }
+
+    // the computer's turn: from the position after the one that acted last, the first computer
+    // piece next to a player's piece attacks it, else the first that can advance moves
+    IEnumerator ComDinoAction()
+    {
+        List<int> posList = new List<int>();
+        getPosListAll(posList);
+
+        int firstIndex = posList.IndexOf(Globals.g_ComActionDinoIndex) + 1;
+
+        // pass 0 attacks, pass 1 moves
+        for (int pass = 0; pass < 2 && Globals.g_PlayOnFlag; pass++)
+        {
+            for (int i = 0; i < posList.Count; i++)
+            {
+                int fromPos = posList[(firstIndex + i) % posList.Count];
+
+                if (RunningDinos.ContainsKey(fromPos) && !RunningDinos[fromPos].myDinoFlag)
+                {
+                    int toPos = (pass == 0) ? getAttackPosForCOM(fromPos) : getMovePosForCOM(fromPos);
+
+                    if (toPos > 0)
+                    {
+                        Globals.g_ComActionDinoIndex = fromPos;
+
+                        if (pass == 0)
+                        {
+                            StartCoroutine(attackPreProcessing(fromPos, toPos));
+                        }
+                        else
+                        {
+                            StartCoroutine(movePreProcessing(fromPos, toPos));
+                        }
+
+                        yield break;
+                    }
+                }
+            }
+        }
+
+        // no piece can act, or the game is over
+        StartCoroutine(endTurnProcess(false));
 
         yield return null;
     }

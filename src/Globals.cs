@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using GoogleMobileAds.Api;
 
@@ -84,6 +85,9 @@ public partial class Globals : MonoBehaviour {
     public static int opLoseCount = 0;
 
     public static int g_ComActionDinoIndex = 0;
+
+    // the teams picked on the selection screen; copies, so REPLAY starts them again
+    public static List<DinoInfo> playerDinoList;
 
     public static DinoSelectInfo[] g_DinoSelectInfos = 
         { new DinoSelectInfo() { dinoIndex = 1, dinoName = "TIRANO\nSAURUS", attackValue = 70, magicValue = 10, defenseValue = 20},

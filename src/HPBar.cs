@@ -7,6 +7,9 @@ public partial class HPBar : MonoBehaviour {
 
     private Sprite[] power_images;
 
+    public GameObject HPBarSlider;
+    private GameObject dinoSlider;
+
     // Use this for initialization
     void Start () {
         updateCounter = 0;

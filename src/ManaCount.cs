@@ -2,6 +2,8 @@ using UnityEngine;
 
 public partial class ManaCount : MonoBehaviour {
 
+    public GameObject PointLabelPrefab;
+
     // Use this for initialization
     void Start () {
     }

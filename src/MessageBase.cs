@@ -66,6 +66,16 @@ public partial class PlayerInfoMessage : MessageBase
     public string playerName;
     public PlayerInfoMessage()
     { }
+    public override void Serialize(NetworkWriter writer)
+    {
+        writer.WritePackedUInt32((uint)magicCode);
+        writer.Write(playerName);
+    }
+    public override void Deserialize(NetworkReader reader)
+    {
+        magicCode = (int)reader.ReadPackedUInt32();
+        playerName = reader.ReadString();
+    }
 }
 
 public class StartTurnMessage : MessageBase

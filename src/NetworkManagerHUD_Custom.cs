@@ -18,6 +18,9 @@ public partial class NetworkManagerHUD_Custom : Photon.PunBehaviour
     public Text connectStatusText;
     public Button RoomPanelRightButton;
     public Button RoomPanelLeftButton;
+    public GameObject modePanel;
+    public GameObject roomPanel1;
+    public GameObject roomPanel2;
     private bool photonUseFlag = true;
     private PhotonView myPhotonView;
     private bool connectingFlag = false;
