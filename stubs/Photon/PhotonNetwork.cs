@@ -1,9 +1,7 @@
 // Stand-in for Photon PUN's PhotonNetwork: a TCP client of the PhotonServer stand-in at env PHOTON_SERVER
-// ("host:port", default 127.0.0.1:5055). A reader thread queues the server's messages; PhotonHandler.Update
-// applies them and makes the callbacks on the main thread.
+// ("host:port", default 127.0.0.1:5055). A reader thread queues messages; PhotonHandler.Update applies them.
 using System;
 using System.Collections.Concurrent;
-using System.IO;
 using System.Linq;
 using System.Net.Sockets;
 using System.Reflection;
@@ -25,20 +23,12 @@ public class RoomInfo
 
 public class Room : RoomInfo { }
 
-public class RoomOptions
-{
-    public byte MaxPlayers;
-    public bool IsVisible = true;
-}
+public class RoomOptions { public byte MaxPlayers; public bool IsVisible = true; }
 
 public class TypedLobby { }
 
-public class AuthenticationValues
-{
-    public string UserId { get; set; }
-}
+public class AuthenticationValues { public string UserId { get; set; } }
 
-// Drains PhotonNetwork's queue every frame.
 public class PhotonHandler : MonoBehaviour
 {
     void Update() { PhotonNetwork.dispatch(); }
@@ -46,14 +36,8 @@ public class PhotonHandler : MonoBehaviour
 
 public static class PhotonNetwork
 {
-    class Link
-    {
-        public TcpClient tcp;
-        public NetworkStream stream;
-        public readonly ConcurrentQueue<JsonObject> inbox = new ConcurrentQueue<JsonObject>(); // null = closed
-    }
-
-    static Link link;
+    static TcpClient tcp;
+    static ConcurrentQueue<JsonObject> inbox; // null item: connection closed
     static PhotonHandler handler;
     static bool inLobby;
     static RoomInfo[] roomList = new RoomInfo[0];
@@ -77,29 +61,26 @@ public static class PhotonNetwork
             handler = go.AddComponent<PhotonHandler>();
             UnityEngine.Object.DontDestroyOnLoad(go);
         }
-        if (link != null)
-        {
-            Debug.Log("PhotonNetwork: already connected");
-            return false;
-        }
+        if (tcp != null) return false;
         string address = Environment.GetEnvironmentVariable("PHOTON_SERVER");
         if (string.IsNullOrEmpty(address)) address = "127.0.0.1:5055";
-        connectionStateDetailed = ClientState.Connecting;
-        TcpClient tcp = new TcpClient { NoDelay = true };
+        TcpClient t = new TcpClient { NoDelay = true };
         try
         {
             int colon = address.LastIndexOf(':');
-            tcp.Connect(address.Substring(0, colon), int.Parse(address.Substring(colon + 1)));
+            t.Connect(address.Substring(0, colon), int.Parse(address.Substring(colon + 1)));
         }
         catch (Exception e)
         {
-            tcp.Close();
+            t.Close();
             Debug.Log("PhotonNetwork: can't connect to " + address + ": " + e.Message);
             connectionStateDetailed = ClientState.Disconnected;
             return false;
         }
-        Link l = link = new Link { tcp = tcp, stream = tcp.GetStream() };
-        new Thread(() => read(l)) { IsBackground = true, Name = "PhotonReader" }.Start();
+        tcp = t;
+        ConcurrentQueue<JsonObject> q = inbox = new ConcurrentQueue<JsonObject>();
+        new Thread(() => read(t, q)) { IsBackground = true }.Start();
+        connectionStateDetailed = ClientState.Connecting;
         return send(new JsonObject { ["op"] = "connect", ["userId"] = AuthValues?.UserId });
     }
 
@@ -116,20 +97,15 @@ public static class PhotonNetwork
     public static bool CreateRoom(string name, RoomOptions options, TypedLobby lobby)
     {
         options = options ?? new RoomOptions();
-        JsonObject m = new JsonObject
-        {
-            ["op"] = "createRoom",
-            ["name"] = name ?? Guid.NewGuid().ToString(),
-            ["maxPlayers"] = (int)options.MaxPlayers,
-            ["isVisible"] = options.IsVisible,
-        };
-        return request(m, ClientState.Joining);
+        return request(new JsonObject { ["op"] = "createRoom", ["name"] = name ?? Guid.NewGuid().ToString(),
+            ["maxPlayers"] = (int)options.MaxPlayers, ["isVisible"] = options.IsVisible }, ClientState.Joining);
     }
 
     public static void Disconnect()
     {
-        link?.tcp.Close();
-        link = null;
+        tcp?.Close();
+        tcp = null;
+        inbox = null;
         connected = inRoom = isMasterClient = inLobby = false;
         room = null;
         roomList = new RoomInfo[0];
@@ -138,16 +114,12 @@ public static class PhotonNetwork
 
     internal static void sendRpc(int viewId, string method, PhotonTargets target, object[] args)
     {
-        if (!connected || !inRoom)
+        if (!inRoom)
         {
             Debug.Log("PhotonNetwork: RPC " + method + " dropped, not in a room");
             return;
         }
-        JsonArray a = new JsonArray();
-        foreach (object o in args ?? new object[0])
-        {
-            a.Add(JsonSerializer.SerializeToNode(o));
-        }
+        JsonArray a = new JsonArray((args ?? new object[0]).Select(o => JsonSerializer.SerializeToNode(o)).ToArray());
         send(new JsonObject { ["op"] = "rpc", ["viewId"] = viewId, ["method"] = method, ["target"] = target.ToString(), ["args"] = a });
     }
 
@@ -163,7 +135,7 @@ public static class PhotonNetwork
         try
         {
             byte[] bytes = Encoding.UTF8.GetBytes(m.ToJsonString() + "\n");
-            link.stream.Write(bytes, 0, bytes.Length);
+            tcp.GetStream().Write(bytes, 0, bytes.Length);
             return true;
         }
         catch (Exception e)
@@ -173,38 +145,31 @@ public static class PhotonNetwork
         }
     }
 
-    static void read(Link l)
+    static void read(TcpClient t, ConcurrentQueue<JsonObject> q)
     {
         try
         {
-            StreamReader reader = new StreamReader(l.stream, new UTF8Encoding(false));
+            System.IO.StreamReader reader = new System.IO.StreamReader(t.GetStream(), new UTF8Encoding(false));
             for (string line; (line = reader.ReadLine()) != null;)
             {
-                try
-                {
-                    if (JsonNode.Parse(line) is JsonObject m) l.inbox.Enqueue(m);
-                }
-                catch (JsonException) { }
+                try { if (JsonNode.Parse(line) is JsonObject m) q.Enqueue(m); } catch (JsonException) { }
             }
         }
-        catch (IOException) { }
-        catch (ObjectDisposedException) { }
-        l.inbox.Enqueue(null);
+        catch (Exception) { } // closed
+        q.Enqueue(null);
     }
 
     internal static void dispatch()
     {
         JsonObject m;
-        while (link != null && link.inbox.TryDequeue(out m))
+        while (inbox != null && inbox.TryDequeue(out m))
         {
             if (m == null)
             {
                 Debug.Log("PhotonNetwork: disconnected by the server");
                 Disconnect();
-                return;
             }
-            if (logLevel == PhotonLogLevel.Full) Debug.Log("PhotonNetwork: " + m.ToJsonString());
-            apply(m);
+            else apply(m);
         }
     }
 
@@ -231,13 +196,13 @@ public static class PhotonNetwork
                 inRoom = true;
                 roomList = new RoomInfo[0];
                 room = new Room { Name = text(m, "name"), PlayerCount = number(m, "count") };
-                isMasterClient = m["master"] is JsonValue v && v.TryGetValue(out bool master) && master;
+                isMasterClient = m["master"]?.ToJsonString() == "true";
                 connectionStateDetailed = ClientState.Joined;
                 callback(b => b.OnJoinedRoom());
                 break;
             case "room":
                 if (room != null) room.PlayerCount = number(m, "count");
-                isMasterClient = m["master"] is JsonValue mv && mv.TryGetValue(out bool isMaster) && isMaster;
+                isMasterClient = m["master"]?.ToJsonString() == "true";
                 break;
             case "failed":
                 Debug.Log("PhotonNetwork: request failed: " + text(m, "reason"));
@@ -253,18 +218,11 @@ public static class PhotonNetwork
     {
         foreach (Photon.PunBehaviour b in UnityEngine.Object.FindObjectsOfType<Photon.PunBehaviour>())
         {
-            try
-            {
-                if (b != null) call(b);
-            }
-            catch (Exception e)
-            {
-                Debug.LogException(e);
-            }
+            try { if (b != null) call(b); } catch (Exception e) { Debug.LogException(e); }
         }
     }
 
-    // Calls the [PunRPC] method on every component of the view's object that has one.
+    // Calls the [PunRPC] method on each component of the view's object that has one.
     static void invoke(int viewId, string method, JsonArray args)
     {
         PhotonView view = UnityEngine.Object.FindObjectsOfType<PhotonView>().FirstOrDefault(v => v.viewID == viewId);
@@ -272,33 +230,20 @@ public static class PhotonNetwork
         foreach (MonoBehaviour mb in view == null ? new MonoBehaviour[0] : view.gameObject.GetComponents<MonoBehaviour>())
         {
             MethodInfo mi = null;
-            for (Type t = mb.GetType(); mi == null && t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+            for (Type t = mb.GetType(); mi == null && t != typeof(MonoBehaviour); t = t.BaseType)
             {
                 mi = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
                     .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Count && x.IsDefined(typeof(PunRPC), false));
             }
             if (mi == null) continue;
             found = true;
-            try
-            {
-                ParameterInfo[] ps = mi.GetParameters();
-                mi.Invoke(mb, ps.Select((p, i) => args[i]?.Deserialize(p.ParameterType)).ToArray());
-            }
-            catch (Exception e)
-            {
-                Debug.LogException(e is TargetInvocationException && e.InnerException != null ? e.InnerException : e);
-            }
+            try { mi.Invoke(mb, mi.GetParameters().Select((p, i) => args[i]?.Deserialize(p.ParameterType)).ToArray()); }
+            catch (Exception e) { Debug.LogException(e is TargetInvocationException ? e.InnerException : e); }
         }
         if (!found) Debug.Log("PhotonNetwork: no RPC " + method + " on PhotonView " + viewId);
     }
 
-    static string text(JsonObject m, string key)
-    {
-        return m[key] is JsonValue v && v.TryGetValue(out string s) ? s : null;
-    }
+    static string text(JsonObject m, string key) { return m[key] is JsonValue v && v.TryGetValue(out string s) ? s : null; }
 
-    static int number(JsonObject m, string key)
-    {
-        return m[key] is JsonValue v && v.TryGetValue(out int n) ? n : 0;
-    }
+    static int number(JsonObject m, string key) { return m[key] is JsonValue v && v.TryGetValue(out int n) ? n : 0; }
 }
