@@ -54,14 +54,17 @@ public static class PhotonNetwork
 
     public static bool ConnectUsingSettings(string gameVersion)
     {
-        // Also when the engine forgot the object (EngineHost.reset).
-        if (handler == null || !UnityEngine.Object.FindObjectsOfType<PhotonHandler>().Contains(handler))
+        if (handler == null)
         {
             GameObject go = new GameObject("PhotonMono");
             handler = go.AddComponent<PhotonHandler>();
             UnityEngine.Object.DontDestroyOnLoad(go);
         }
-        if (tcp != null) return false;
+        if (tcp != null)
+        {
+            Debug.Log("PhotonNetwork: already connected");
+            return false;
+        }
         string address = Environment.GetEnvironmentVariable("PHOTON_SERVER");
         if (string.IsNullOrEmpty(address)) address = "127.0.0.1:5055";
         TcpClient t = new TcpClient { NoDelay = true };

@@ -47,7 +47,7 @@ public class PhotonCloudServer
         listener = new TcpListener(IPAddress.Loopback, wantedPort);
         listener.Start();
         port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        new Thread(acceptLoop) { IsBackground = true, Name = "PhotonAccept" }.Start();
+        new Thread(acceptLoop) { IsBackground = true }.Start();
     }
 
     public void stop()
@@ -79,7 +79,7 @@ public class PhotonCloudServer
                     }
                     peers.Add(p);
                 }
-                new Thread(() => serve(p)) { IsBackground = true, Name = "PhotonPeer" }.Start();
+                new Thread(() => serve(p)) { IsBackground = true }.Start();
             }
         }
         catch (Exception) { } // listener stopped
@@ -107,25 +107,25 @@ public class PhotonCloudServer
 
     void handle(Peer p, JsonObject m)
     {
-        string name = text(m, "name");
+        string op = text(m, "op"), name = text(m, "name");
         Room r = null;
-        switch (text(m, "op"))
+        if (p.room != null && (op == "joinLobby" || op == "createRoom" || op == "joinRoom"))
+        {
+            fail(p, "already in a room");
+            return;
+        }
+        switch (op)
         {
             case "connect":
                 send(p, new JsonObject { ["op"] = "connected" });
                 break;
             case "joinLobby":
-                if (p.room != null) fail(p, "already in a room");
-                else
-                {
-                    p.inLobby = true;
-                    send(p, new JsonObject { ["op"] = "joinedLobby" });
-                    send(p, roomList());
-                }
+                p.inLobby = true;
+                send(p, new JsonObject { ["op"] = "joinedLobby" });
+                send(p, roomList());
                 break;
             case "createRoom":
-                if (p.room != null) fail(p, "already in a room");
-                else if (string.IsNullOrEmpty(name) || rooms.ContainsKey(name)) fail(p, "room exists: " + name);
+                if (string.IsNullOrEmpty(name) || rooms.ContainsKey(name)) fail(p, "room exists: " + name);
                 else
                 {
                     r = new Room { name = name, visible = !(m["isVisible"] is JsonValue v && v.TryGetValue(out bool b) && !b) };
@@ -135,8 +135,7 @@ public class PhotonCloudServer
                 }
                 break;
             case "joinRoom":
-                if (p.room != null) fail(p, "already in a room");
-                else if (name == null || !rooms.TryGetValue(name, out r)) fail(p, "no room: " + name);
+                if (name == null || !rooms.TryGetValue(name, out r)) fail(p, "no room: " + name);
                 else if (r.max > 0 && r.players.Count >= r.max) fail(p, "room full: " + name);
                 else enter(p, r);
                 break;

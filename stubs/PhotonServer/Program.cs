@@ -5,16 +5,10 @@ using System.Threading;
 
 static class Program
 {
-    static int Main(string[] args)
+    static void Main(string[] args)
     {
         string text = args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("PHOTON_PORT");
-        int port = 5055;
-        if (!string.IsNullOrEmpty(text) && (!int.TryParse(text, out port) || port < 0 || port > 65535))
-        {
-            Console.Error.WriteLine("bad port: " + text);
-            return 2;
-        }
-        PhotonCloudServer server = new PhotonCloudServer(port);
+        PhotonCloudServer server = new PhotonCloudServer(string.IsNullOrEmpty(text) ? 5055 : int.Parse(text));
         server.start();
         Console.WriteLine("listening on 127.0.0.1:" + server.port);
         ManualResetEventSlim done = new ManualResetEventSlim();
@@ -22,6 +16,5 @@ static class Program
         new Thread(() => { while (Console.In.ReadLine() != null) { } done.Set(); }) { IsBackground = true }.Start();
         done.Wait();
         server.stop();
-        return 0;
     }
 }

@@ -47,6 +47,7 @@ namespace UnityEngine
         // Forgets every object, coroutine and input, as a fresh start of the player.
         public static void reset()
         {
+            objects.ForEach(g => { g.destroyed = true; g.components.ForEach(c => c.destroyed = true); });
             objects.Clear();
             coroutines.Clear();
             pendingInput.Clear();
@@ -201,7 +202,11 @@ namespace UnityEngine
             resumeCoroutines(true);
             List<Action> input = pendingInput.ToList();
             pendingInput.Clear();
-            foreach (Action a in input) a();
+            foreach (Action a in input)
+            {
+                try { a(); }
+                catch (Exception e) { Debug.LogException(e); }
+            }
             foreach (MonoBehaviour mb in behaviours()) send(mb, "Update");
             resumeCoroutines(false);
             guiLabels.Clear();
