@@ -7,8 +7,8 @@ using System.Linq;
 using System.Net.Sockets;
 using System.Text.Json.Nodes;
 using System.Threading;
-using Photon;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using static GameDriver;
 
@@ -112,6 +112,16 @@ static class MultiDriver
         other.nextMessage("MSG:CONNECT_RESPONSE");
         Assert.True(until(() => scene == "Manage", 2));
         EngineHost.step(2);
+    }
+
+    // The other player creates room n; the game joins it and asks to connect.
+    public static void joinAsClient(BareClient other, int n)
+    {
+        other.createRoom(n);
+        toLobby();
+        Assert.True(until(() => find<Image>("Room" + n).sprite?.name == "1_waiting", 3));
+        click("Room" + n);
+        other.nextMessage("MSG:CONNECT_REQUEST", 3);
     }
 
     // Dinosaurs 1, 2 and 3 and go, on the selection screen.

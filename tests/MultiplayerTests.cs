@@ -49,11 +49,7 @@ public class MultiplayerTests
     {
         using (BareClient other = new BareClient())
         {
-            other.createRoom(6);
-            toLobby();
-            Assert.True(until(() => find<Image>("Room6").sprite?.name == "1_waiting", 3));
-            click("Room6");
-            other.nextMessage("MSG:CONNECT_REQUEST", 3);
+            joinAsClient(other, 6);
             Assert.False(PhotonNetwork.isMasterClient || Globals.g_ServerFlag);
             until(() => false, 29);
             while (other.received.TryTake(out _)) { }
@@ -126,11 +122,7 @@ public class MultiplayerTests
     {
         using (BareClient other = new BareClient())
         {
-            other.createRoom(10);
-            toLobby();
-            Assert.True(until(() => find<Image>("Room10").sprite?.name == "1_waiting", 3));
-            click("Room10");
-            other.nextMessage("MSG:CONNECT_REQUEST", 3);
+            joinAsClient(other, 10);
             other.rpc("Others", "MSG:CONNECT_RESPONSE");
             Assert.True(until(() => scene == "Manage", 2));
             EngineHost.step(2);
