@@ -25,7 +25,7 @@ sealed class BareClient : IDisposable
         new Thread(() =>
         {
             try { for (string line; (line = reader.ReadLine()) != null;) received.Add((JsonObject)JsonNode.Parse(line)); }
-            catch (IOException) { }
+            catch (Exception) { } // closed
         }) { IsBackground = true }.Start();
         send("{\"op\":\"connect\",\"userId\":\"BARE\"}");
         next("connected");

@@ -139,6 +139,7 @@ public class SinglePlayerTests
         Assert.Equal(positionOf(8), piece("3_my").transform.position);
         Assert.Equal(positionOf(2), piece("1_my").transform.position);
         Assert.Empty(piece("GroundCursors").GetComponentsInChildren<GroundCursor>());
+        Assert.Empty(EngineHost.errors);
     }
 
     [Fact]
@@ -220,6 +221,7 @@ public class SinglePlayerTests
         start(prefs);
         startSingleMatch();
         Assert.EndsWith("\n 0  |  2", text("MyPlayerInfoText"));
+        Assert.Empty(EngineHost.errors);
     }
 
     [Fact]
