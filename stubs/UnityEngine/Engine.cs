@@ -80,7 +80,11 @@ namespace UnityEngine
             bools[name] = value;
         }
 
-        public bool GetBool(string name) { return bools != null && bools.TryGetValue(name, out bool v) && v; }
+        internal override string describe()
+        {
+            string on = bools == null ? string.Empty : string.Join(" ", bools.Where(b => b.Value).Select(b => b.Key));
+            return enabled && on.Length > 0 ? "animating " + on : null;
+        }
     }
 
     public class Camera : Behaviour

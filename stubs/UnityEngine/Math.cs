@@ -70,8 +70,6 @@ namespace UnityEngine
             return AngleAxis(e.y, Vector3.up) * AngleAxis(e.x, new Vector3(1, 0, 0)) * AngleAxis(e.z, new Vector3(0, 0, 1));
         }
 
-        public static Quaternion Euler(float x, float y, float z) { return Euler(new Vector3(x, y, z)); }
-
         public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
 
         // The rotation that turns +z to forward, keeping +y as near up as it can.

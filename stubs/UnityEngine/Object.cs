@@ -71,7 +71,6 @@ namespace UnityEngine
         bool active = true;
 
         public Transform transform { get; private set; }
-        public GameObject gameObject { get { return this; } }
 
         public GameObject() : this("New Game Object") { }
 
@@ -259,8 +258,6 @@ namespace UnityEngine
         public Transform parent { get { return parentTransform; } set { SetParent(value); } }
 
         public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
-
-        public int childCount { get { return children.Count; } }
 
         public void SetParent(Transform newParent) { SetParent(newParent, true); }
 
