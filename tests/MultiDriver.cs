@@ -135,6 +135,17 @@ static class MultiDriver
         click("GoButton");
     }
 
+    // The game hosts room n and goes first with dinosaurs 1, 2 and 3 against the other's team;
+    // its first turn opens.
+    public static void hostMatch(BareClient other, int n, params (int dino, int pos, int hp)[] team)
+    {
+        hostFor(other, n);
+        pickAndGo();
+        other.rpc("MasterClient", playerInfo(team));
+        Assert.True(until(() => scene == "Play", 2));
+        seconds(5.1f);
+    }
+
     // From a fresh start to the lobby of mode select.
     public static void toLobby()
     {

@@ -91,11 +91,7 @@ public class MultiplayerTests
     {
         using (BareClient other = new BareClient())
         {
-            hostFor(other, 9);
-            pickAndGo();
-            other.rpc("MasterClient", playerInfo((9, 4, 10), (8, 5, 10), (7, 7, 10)));
-            Assert.True(until(() => scene == "Play", 2));
-            seconds(5.1f);
+            hostMatch(other, 9, (9, 4, 10), (8, 5, 10), (7, 7, 10));
             Globals.g_DiffcultyStoneCount = DiffcultyEnum.EIGHT_STONE_MODE;
             foreach (int next in new[] { 5, 7, 0 })
             {
@@ -152,11 +148,7 @@ public class MultiplayerTests
     {
         using (BareClient other = new BareClient())
         {
-            hostFor(other, 11);
-            pickAndGo();
-            other.rpc("MasterClient", playerInfo((4, 9, 100), (5, 10, 100), (6, 11, 100)));
-            Assert.True(until(() => scene == "Play", 2));
-            seconds(5.1f);
+            hostMatch(other, 11, (4, 9, 100), (5, 10, 100), (6, 11, 100));
         }
         Assert.True(until(() => game.popUpUI.enabled, 5));
         Assert.Equal(("GAME STOPPED", "OK"), (text("PopupTitle"), text("PopupFirstButtonLabel")));
