@@ -164,7 +164,6 @@ namespace UnityEngine
                 c.gameObject.components.Remove(c);
             }
             obj.destroyed = true;
-            coroutines.RemoveAll(r => r.owner == null);
         }
 
         internal static void loadLater(string name) { pendingLoads.Add(name); }

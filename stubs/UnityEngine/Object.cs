@@ -209,13 +209,13 @@ namespace UnityEngine
 
         internal virtual Component cloneComponent()
         {
-            MonoBehaviour mb = MemberwiseClone() as MonoBehaviour;
-            if (mb != null)
+            Component copy = (Component)MemberwiseClone();
+            if (copy is MonoBehaviour mb)
             {
                 mb.started = false;
                 mb.awoken = false;
             }
-            return mb ?? (Component)MemberwiseClone();
+            return copy;
         }
 
         // What the component shows on the screen, for EngineHost.screenText; null when nothing.
