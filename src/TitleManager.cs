@@ -1,6 +1,6 @@
 /*
- * The Title scene: loads the saved name and record into Globals, makes the banner that Play
- * shows, and its start button leads to mode select.
+ * The Title scene: loads the saved name and record into Globals, clears the last opponent's,
+ * makes the banner that Play shows, and its start button leads to mode select.
  */
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -15,6 +15,9 @@ public class TitleManager : MonoBehaviour
 		Globals.myPlayerName = SaveInfo.getSavedPlayerName ();
 		Globals.myWinCount = SaveInfo.getSavedWinCount ();
 		Globals.myLoseCount = SaveInfo.getSavedLoseCount ();
+		Globals.opPlayerName = string.Empty;
+		Globals.opWinCount = 0;
+		Globals.opLoseCount = 0;
 		if (Globals.g_UseAdmobFlag && Globals.bannerView == null) {
 			Globals.bannerView = new BannerView (bannerAdUnitId, AdSize.Banner, AdPosition.Bottom);
 		}

@@ -27,7 +27,7 @@ sealed class BareClient : IDisposable
             try { for (string line; (line = reader.ReadLine()) != null;) received.Add((JsonObject)JsonNode.Parse(line)); }
             catch (Exception) { } // closed
         }) { IsBackground = true }.Start();
-        send("{\"op\":\"connect\",\"userId\":\"BARE\"}");
+        send("{\"op\":\"connect\"}");
         next("connected");
     }
 
@@ -102,9 +102,9 @@ static class MultiDriver
     }
 
     // The game creates room n and hosts; the other player joins and is answered.
-    public static void hostFor(BareClient other, int n)
+    public static void hostFor(BareClient other, int n, bool fresh = true)
     {
-        toLobby();
+        toLobby(fresh);
         click("Room" + n);
         Assert.True(until(() => PhotonNetwork.inRoom, 5));
         other.joinRoom(n);
@@ -146,11 +146,14 @@ static class MultiDriver
         seconds(5.1f);
     }
 
-    // From a fresh start to the lobby of mode select.
-    public static void toLobby()
+    // From a fresh start, or else from Title in the same run, to the lobby of mode select.
+    public static void toLobby(bool fresh = true)
     {
-        PhotonNetwork.Disconnect();
-        start();
+        if (fresh)
+        {
+            PhotonNetwork.Disconnect();
+            start();
+        }
         click("StartButton");
         click("MultiPlayButton");
         Assert.True(until(() => PhotonNetwork.connectionStateDetailed == ClientState.JoinedLobby, 5));

@@ -33,18 +33,6 @@ public class MultiplayerTests
     }
 
     [Fact]
-    public void theFirstInARoomHostsAndAnswersTheSecondsConnectRequest()
-    {
-        using (BareClient other = new BareClient())
-        {
-            hostFor(other, 5);
-            Assert.True(PhotonNetwork.isMasterClient && Globals.g_ServerFlag);
-            Assert.Equal("Manage", scene);
-            Assert.False(find<Toggle>("FourStoneToggle").enabled);
-        }
-    }
-
-    [Fact]
     public void theSecondJoinsAsClientAndStopsAskingAfterThirtySeconds()
     {
         using (BareClient other = new BareClient())
@@ -65,6 +53,8 @@ public class MultiplayerTests
         using (BareClient other = new BareClient())
         {
             hostFor(other, 7);
+            Assert.True(PhotonNetwork.isMasterClient && Globals.g_ServerFlag);
+            Assert.False(find<Toggle>("FourStoneToggle").enabled);
             pickAndGo();
             Assert.Equal("MSG:PLAYER_INFO:PLAYERNAME_" + Globals.myPlayerName + ":WIN_0:LOSE_0:DINOINFO_0_1_100_1_0_0:DINOINFO_0_2_100_2_0_0:DINOINFO_0_3_100_3_0_0:",
                 other.nextMessage("MSG:PLAYER_INFO"));
@@ -83,6 +73,28 @@ public class MultiplayerTests
             Assert.True(until(() => scene == "Play", 2));
             other.nextMessage("MSG:START_TURN", 6);
             Assert.False(game.compassUI.enabled);
+        }
+    }
+
+    [Fact]
+    public void aMatchFromTitleForgetsTheLastOpponentSoTheHostConfirmingFirstMovesFirst()
+    {
+        using (BareClient other = new BareClient())
+        {
+            hostFor(other, 13);
+            other.rpc("MasterClient", playerInfo((4, 9, 100), (5, 10, 100), (6, 11, 100)));
+            Assert.True(until(() => Globals.opPlayerName == "BARE", 2));
+            EngineHost.key(KeyCode.Escape);
+            EngineHost.step(2);
+        }
+        using (BareClient other = new BareClient())
+        {
+            hostFor(other, 14, false);
+            pickAndGo();
+            other.rpc("MasterClient", playerInfo((4, 9, 100), (5, 10, 100), (6, 11, 100)));
+            Assert.True(until(() => scene == "Play", 2));
+            seconds(5.1f);
+            Assert.True(game.compassUI.enabled);
         }
     }
 
