@@ -1856,6 +1856,8 @@ public partial class GameManager : MonoBehaviour
         }
         else if (popupText == "YES")  // YES
         {
+            Globals.g_PlayOnFlag = false;
+
             Globals.myLoseCount++;
             Globals.opWinCount++;
 

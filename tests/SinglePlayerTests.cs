@@ -225,6 +225,17 @@ public class SinglePlayerTests
     }
 
     [Fact]
+    public void afterSurrenderYesTheTurnTimerNoLongerEndsTheTurn()
+    {
+        start();
+        startSingleMatch();
+        click("SurrenderButton");
+        click("PopupFirstButton");
+        seconds(Globals.MAX_TURN_TIMER_COUNT + 1);
+        Assert.True(Globals.g_MyTurnFlag);
+    }
+
+    [Fact]
     public void escapeOrSurrenderAsksToQuitAndEscapeElsewhereReturnsToTitle()
     {
         start();
