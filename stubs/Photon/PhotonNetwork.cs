@@ -11,7 +11,7 @@ using System.Text.Json.Nodes;
 using System.Threading;
 using UnityEngine;
 
-public enum PhotonLogLevel { ErrorsOnly, Informational, Full }
+public enum PhotonLogLevel { ErrorsOnly }
 
 public enum ClientState { PeerCreated, Connecting, ConnectedToMaster, JoiningLobby, JoinedLobby, Joining, Joined, Disconnected }
 
@@ -84,12 +84,12 @@ public static class PhotonNetwork
         ConcurrentQueue<JsonObject> q = inbox = new ConcurrentQueue<JsonObject>();
         new Thread(() => read(t, q)) { IsBackground = true }.Start();
         connectionStateDetailed = ClientState.Connecting;
-        return send(new JsonObject { ["op"] = "connect", ["userId"] = AuthValues?.UserId });
+        return send(new JsonObject { ["op"] = "connect" });
     }
 
     public static bool JoinLobby()
     {
-        return request(new JsonObject { ["op"] = "joinLobby", ["userId"] = AuthValues?.UserId }, ClientState.JoiningLobby);
+        return request(new JsonObject { ["op"] = "joinLobby" }, ClientState.JoiningLobby);
     }
 
     public static bool JoinRoom(string name)

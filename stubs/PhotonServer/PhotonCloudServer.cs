@@ -1,8 +1,8 @@
 // Stand-in for the Photon Cloud server: lobby, rooms, master client and RPC relay over TCP.
 // Wire protocol: one JSON object per line (UTF-8), field "op". Closing the socket = disconnect.
 // client -> server:
-//   connect{userId}                        -> connected
-//   joinLobby{userId}                      -> joinedLobby, roomList (failed when in a room)
+//   connect                                -> connected
+//   joinLobby                              -> joinedLobby, roomList (failed when in a room)
 //   createRoom{name,maxPlayers,isVisible}  -> joinedRoom, or failed (name taken, already in a room)
 //   joinRoom{name}                         -> joinedRoom, or failed (no such room, full, already in a room)
 //   rpc{viewId,method,target,args:[...]}   -> rpc{viewId,method,args} to the room's master

@@ -159,10 +159,6 @@ namespace UnityEngine
                 go.components.ForEach(c => c.destroyed = true);
                 objects.Remove(go);
             }
-            else if (obj is Component c)
-            {
-                c.gameObject.components.Remove(c);
-            }
             obj.destroyed = true;
         }
 

@@ -33,11 +33,6 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object
         {
-            if (original is Component c)
-            {
-                GameObject copy = GameObject.clone(c.gameObject);
-                return (T)(Object)copy.components[c.gameObject.components.IndexOf(c)];
-            }
             return (T)(Object)GameObject.clone((GameObject)(Object)original);
         }
 
@@ -71,8 +66,6 @@ namespace UnityEngine
         bool active = true;
 
         public Transform transform { get; private set; }
-
-        public GameObject() : this("New Game Object") { }
 
         // Joins the loaded scene. A RectTransform among the types makes a UI object.
         public GameObject(string name, params Type[] componentTypes)
@@ -203,7 +196,6 @@ namespace UnityEngine
         public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
 
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-        public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>() { return gameObject.GetComponentsInChildren<T>(); }
 
