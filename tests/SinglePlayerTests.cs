@@ -199,7 +199,7 @@ public class SinglePlayerTests
     }
 
     [Fact]
-    public void gameEndSavesTheRecordAndReplayOrExitFollow()
+    public void surrenderEndsPlaySavesTheRecordAndReplayOrExitFollow()
     {
         string prefs = System.IO.Path.GetTempFileName();
         start(prefs);
@@ -207,6 +207,9 @@ public class SinglePlayerTests
         click("SurrenderButton");
         click("PopupFirstButton");
         Assert.Equal(("YOU LOSE", "REPLAY", "EXIT"), (text("PopupTitle"), text("PopupFirstButtonLabel"), text("PopupSecondButtonLabel")));
+        // the turn timer no longer ends the turn behind the popup
+        seconds(Globals.MAX_TURN_TIMER_COUNT + 1);
+        Assert.True(Globals.g_MyTurnFlag);
         click("PopupFirstButton");
         Assert.Equal("Play", scene);
         seconds(1);
@@ -222,17 +225,6 @@ public class SinglePlayerTests
         startSingleMatch();
         Assert.EndsWith("\n 0  |  2", text("MyPlayerInfoText"));
         Assert.Empty(EngineHost.errors);
-    }
-
-    [Fact]
-    public void afterSurrenderYesTheTurnTimerNoLongerEndsTheTurn()
-    {
-        start();
-        startSingleMatch();
-        click("SurrenderButton");
-        click("PopupFirstButton");
-        seconds(Globals.MAX_TURN_TIMER_COUNT + 1);
-        Assert.True(Globals.g_MyTurnFlag);
     }
 
     [Fact]
