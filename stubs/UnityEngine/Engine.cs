@@ -180,7 +180,12 @@ namespace UnityEngine
             return prefs().TryGetValue(key, out string v) && v.StartsWith("s:") ? v.Substring(2) : defaultValue;
         }
 
-        public static void Save() { File.WriteAllLines(loadedPath ?? "PlayerPrefs.txt", prefs().Select(p => p.Key + "=" + p.Value)); }
+        // Written back to the file the values were loaded from.
+        public static void Save()
+        {
+            Dictionary<string, string> current = prefs();
+            File.WriteAllLines(loadedPath, current.Select(p => p.Key + "=" + p.Value));
+        }
     }
 }
 

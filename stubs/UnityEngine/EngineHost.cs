@@ -178,7 +178,8 @@ namespace UnityEngine
             build();
         }
 
-        // One frame of the game, as the order gives it.
+        // One frame in Unity's order: Start, FixedUpdate and its coroutines, input, Update and the
+        // other coroutines, OnGUI, then destroys and scene loads.
         public static void step()
         {
             frame++;
