@@ -1763,6 +1763,11 @@ public partial class GameManager : MonoBehaviour
 
     private void openPlayOnExitPopup()
     {
+        if (popUpUI.enabled)
+        {
+            return;
+        }
+
         popUpUI.GetComponentsInChildren<Text>()[0].text = "Quit Game ?";
         popUpUI.GetComponentsInChildren<Text>()[1].text = "YES";
         popUpUI.GetComponentsInChildren<Text>()[2].text = "NO";

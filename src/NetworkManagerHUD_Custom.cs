@@ -219,6 +219,7 @@ public partial class NetworkManagerHUD_Custom : Photon.PunBehaviour
         {
             roomStatus[ie] = 1;
             RoomButtons[ie].GetComponent<Image>().sprite = roomImages[0];
+            RoomButtons[ie].interactable = true;
         }
         if (photonInRoomFlag == true)
         {
@@ -555,7 +556,7 @@ public partial class NetworkManagerHUD_Custom : Photon.PunBehaviour
                 {
                     if (tokens[ie].StartsWith("PLAYERNAME"))
                     {
-                        string[] tmp = tokens[ie].Split('_');
+                        string[] tmp = tokens[ie].Split(new char[] { '_' }, 2);
                         if (tmp.Length > 1)
                         {
                             Globals.opPlayerName = tmp[1];

@@ -20,6 +20,9 @@ public class MultiplayerTests
             Assert.True(until(() => find<Image>("Room2").sprite?.name == "2_full", 3));
             Assert.Equal(("1_waiting", "0_empty"), (find<Image>("Room1").sprite.name, find<Image>("Room3").sprite.name));
             Assert.False(find<Button>("Room2").interactable);
+            c.Dispose();
+            Assert.True(until(() => find<Image>("Room2").sprite?.name == "1_waiting", 3));
+            Assert.True(find<Button>("Room2").interactable);
             Assert.Contains("RoomList Count : 2", text("MultiDebugText"));
             string screen = EngineHost.screenText();
             Assert.Contains("gui \"JoinedLobby\"", screen);
