@@ -227,6 +227,7 @@ public partial class GameManager : MonoBehaviour
     private void initGlobalVariables()
     {
         Globals.g_PlayState = PlayStateEnum.START_STATE;
+        Globals.g_MyTurnFlag = false;
         Globals.g_heartBeatCounter = 0;
 
         RunningDinos.Clear();
@@ -265,6 +266,12 @@ public partial class GameManager : MonoBehaviour
         if (Globals.g_MyTurnFlag)
         {
             Globals.g_MyTurnFlag = false;
+            foreach (Button pathButton in pathButtons)
+            {
+                pathButton.interactable = false;
+            }
+            passButton.interactable = false;
+            compassButton.interactable = false;
 
             // 전광판의 재료를 auto로 사용하여 턴을 넘길경우 인벤토리로 돌려줌
             if (autoFlag)

@@ -261,6 +261,8 @@ public partial class NetworkManagerHUD_Custom : Photon.PunBehaviour
     {
         usingRoomNumber = roomNumber;
         connectStatusText.text = "ENTERING ROOM " + usingRoomNumber;
+        connectingFlag = true;
+        connectRetryTimer = 0;
     }
 
     public int getRoomPlayerCount()

@@ -115,10 +115,10 @@ static class MultiDriver
     }
 
     // The other player creates room n; the game joins it and asks to connect.
-    public static void joinAsClient(BareClient other, int n)
+    public static void joinAsClient(BareClient other, int n, bool fresh = true)
     {
         other.createRoom(n);
-        toLobby();
+        toLobby(fresh);
         Assert.True(until(() => find<Image>("Room" + n).sprite?.name == "1_waiting", 3));
         click("Room" + n);
         other.nextMessage("MSG:CONNECT_REQUEST", 3);

@@ -40,7 +40,12 @@ public class MultiplayerTests
     {
         using (BareClient other = new BareClient())
         {
-            joinAsClient(other, 6);
+            other.createRoom(6);
+            toLobby();
+            // the room is picked after the first thirty seconds in the lobby
+            until(() => false, 31);
+            click("Room6");
+            other.nextMessage("MSG:CONNECT_REQUEST", 3);
             Assert.False(PhotonNetwork.isMasterClient || Globals.g_ServerFlag);
             until(() => false, 29);
             while (other.received.TryTake(out _)) { }
@@ -133,7 +138,13 @@ public class MultiplayerTests
     {
         using (BareClient other = new BareClient())
         {
-            joinAsClient(other, 10);
+            // after a single match surrendered in the player's own turn
+            start();
+            startSingleMatch();
+            click("SurrenderButton");
+            click("PopupFirstButton");
+            click("PopupSecondButton");
+            joinAsClient(other, 10, false);
             other.rpc("Others", "MSG:CONNECT_RESPONSE");
             Assert.True(until(() => scene == "Manage", 2));
             EngineHost.step(2);
@@ -143,6 +154,10 @@ public class MultiplayerTests
             Assert.True(until(() => scene == "Play", 2));
             seconds(1);
             Assert.True(Camera.main.transform.position.x < -100);
+            // the host's move is acknowledged and no turn is handed back for it
+            other.rpc("Others", "MSG:PLAY_CONTENT:2:3:4:0:0");
+            other.nextMessage("MSG:PLAY_CONT_ACK");
+            Assert.False(until(() => other.received.Count > 0, 4));
             other.rpc("Others", "MSG:START_TURN");
             Globals.g_DiffcultyStoneCount = DiffcultyEnum.EIGHT_STONE_MODE;
             until(() => game.compassUI.enabled, 2);
@@ -154,7 +169,7 @@ public class MultiplayerTests
             Assert.Equal(positionOf(8), piece("2_my").transform.position);
             other.rpc("Others", "MSG:END_GAME:1");
             Assert.True(until(() => game.popUpUI.enabled, 2));
-            Assert.Equal(("YOU LOSE", 1), (text("PopupTitle"), SaveInfo.getSavedLoseCount()));
+            Assert.Equal(("YOU LOSE", 2), (text("PopupTitle"), SaveInfo.getSavedLoseCount()));
         }
     }
 

@@ -172,6 +172,8 @@ public class SinglePlayerTests
         setStone(1, "1_attack");
         Assert.Equal("58", text("InvtStoneCountText"));
         click("PassButton");
+        // a second tap while the compass closes does nothing
+        click("PassButton");
         Assert.Equal("63", text("InvtStoneCountText"));
         Assert.Equal("+3", piece("StoneCountText").GetComponentInChildren<PointLabelEffect>().GetComponent<Text>().text);
         Assert.False(Globals.g_MyTurnFlag);
