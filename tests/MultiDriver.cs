@@ -114,12 +114,14 @@ static class MultiDriver
         EngineHost.step(2);
     }
 
-    // The other player creates room n; the game joins it and asks to connect.
-    public static void joinAsClient(BareClient other, int n, bool fresh = true)
+    // The other player creates room n; the game joins it, after that long in the lobby, and asks
+    // to connect.
+    public static void joinAsClient(BareClient other, int n, bool fresh = true, float lobbySeconds = 0)
     {
         other.createRoom(n);
         toLobby(fresh);
         Assert.True(until(() => find<Image>("Room" + n).sprite?.name == "1_waiting", 3));
+        until(() => false, lobbySeconds);
         click("Room" + n);
         other.nextMessage("MSG:CONNECT_REQUEST", 3);
     }

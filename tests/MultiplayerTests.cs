@@ -40,12 +40,8 @@ public class MultiplayerTests
     {
         using (BareClient other = new BareClient())
         {
-            other.createRoom(6);
-            toLobby();
             // the room is picked after the first thirty seconds in the lobby
-            until(() => false, 31);
-            click("Room6");
-            other.nextMessage("MSG:CONNECT_REQUEST", 3);
+            joinAsClient(other, 6, lobbySeconds: 31);
             Assert.False(PhotonNetwork.isMasterClient || Globals.g_ServerFlag);
             until(() => false, 29);
             while (other.received.TryTake(out _)) { }
