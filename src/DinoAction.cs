@@ -37,7 +37,7 @@ public partial class DinoAction : MonoBehaviour
 					doDinoAction ("attack");
 					if (attackMagicTimer > Globals.MAX_ATTACK_TIME_COUNT) {
 						doDinoAction ("idle");
-						lookOppoSite ();
+						lookOpponentSide ();
 						GameObject.Find ("GameManager").GetComponent<GameManager> ().finishDinoAttack (prevPosIndex, destPosIndex);
 						destPos = Vector3.zero;
 					}
@@ -48,7 +48,7 @@ public partial class DinoAction : MonoBehaviour
 				transform.position = Vector3.MoveTowards (transform.position, destPos, 15 * Time.deltaTime);
 				if (transform.position == destPos) {
 					doDinoAction ("idle");
-					lookOppoSite ();
+					lookOpponentSide ();
 					GameObject.Find ("GameManager").GetComponent<GameManager> ().finishDinoMove (prevPosIndex, destPosIndex);
 					destPos = Vector3.zero;
 				}
@@ -69,7 +69,7 @@ public partial class DinoAction : MonoBehaviour
 	/// opponent pieces turn to -x, so each player's team faces the same way on both machines. In
 	/// single player, only the player's pieces face -x.
 	/// </summary>
-	public void lookOppoSite ()
+	public void lookOpponentSide ()
 	{
 		if (Globals.g_MultiModeFlag == true) {
 			if ((Globals.g_ServerFlag == true && myDinoFlag == true) || (Globals.g_ServerFlag == false && myDinoFlag == false)) {

@@ -289,8 +289,8 @@ public partial class GameManager : MonoBehaviour
             }
 
             // cursor destroy
-            GameObject CursorParent = GameObject.Find("GroundCursors");
-            foreach (Transform child in CursorParent.transform)
+            GameObject cursorParent = GameObject.Find("GroundCursors");
+            foreach (Transform child in cursorParent.transform)
             {
                 GameObject.Destroy(child.gameObject);
             }
@@ -444,9 +444,9 @@ public partial class GameManager : MonoBehaviour
         yield return null;
     }
 
-    public void processEndGameResult(int WinIntFlag)
+    public void processEndGameResult(int winIntFlag)
     {
-        if (WinIntFlag == 1)
+        if (winIntFlag == 1)
         {
             // 내승리
             if (Globals.g_MultiModeFlag)
@@ -468,11 +468,11 @@ public partial class GameManager : MonoBehaviour
                 Globals.opLoseCount++;
             }
         }
-        else if (WinIntFlag == 0)
+        else if (winIntFlag == 0)
         {
         	// 무승부
         }
-        else if (WinIntFlag == -1)
+        else if (winIntFlag == -1)
         {
             // 내가짐
             if (Globals.g_MultiModeFlag)
@@ -611,7 +611,7 @@ public partial class GameManager : MonoBehaviour
             dinoObject.transform.parent = GameObject.Find("DinoModels").transform;
 
             dinoObject.GetComponent<DinoAction>().setDinoInfo(myDinoFlag, dinoInfo);
-            dinoObject.GetComponent<DinoAction>().lookOppoSite();
+            dinoObject.GetComponent<DinoAction>().lookOpponentSide();
 
             DinoInfo newDinoInfo = new DinoInfo();
             newDinoInfo = dinoInfo;
@@ -648,25 +648,25 @@ public partial class GameManager : MonoBehaviour
 
     private int getAttackPosForCOM(int dinoPosIndex)
     {
-        List<int> tmpNeighborPostList = new List<int>();
-        List<int> retPostList = new List<int>();
+        List<int> tmpNeighborPosList = new List<int>();
+        List<int> retPosList = new List<int>();
 
-        getNeighborPosList(dinoPosIndex, tmpNeighborPostList);
+        getNeighborPosList(dinoPosIndex, tmpNeighborPosList);
 
-        foreach (int tmpPos in tmpNeighborPostList)
+        foreach (int tmpPos in tmpNeighborPosList)
         {
             if (checkPosAttackableForCOM(tmpPos))
             {
-                retPostList.Add(tmpPos);
+                retPosList.Add(tmpPos);
             }
         }
 
-        if (retPostList.Count > 0)
+        if (retPosList.Count > 0)
         {
-            int listSize = retPostList.Count;
+            int listSize = retPosList.Count;
             int randomGene = UnityEngine.Random.Range(1, listSize + 1);
 
-            return retPostList.ToArray()[randomGene - 1];
+            return retPosList.ToArray()[randomGene - 1];
         }
 
         return 0;
@@ -680,12 +680,12 @@ public partial class GameManager : MonoBehaviour
             {
                 string objName = "Attack_" + tmpInfo.fromPos + "_to_" + tmpInfo.toPos;
 
-                GameObject CursorParent = GameObject.Find("GroundCursors");
-                if (CursorParent.transform.Find(objName) == null)
+                GameObject cursorParent = GameObject.Find("GroundCursors");
+                if (cursorParent.transform.Find(objName) == null)
                 {
                     GameObject cursor = Instantiate(attackCursorPrefab) as GameObject;
 
-                    cursor.transform.parent = CursorParent.transform;
+                    cursor.transform.parent = cursorParent.transform;
                     cursor.name = objName;
 
                     Vector3 tmpPos = Globals.positionArray[tmpInfo.toPos - 1];
@@ -741,16 +741,16 @@ public partial class GameManager : MonoBehaviour
         if (fromGameObject != null)
         {
             fromGameObject.transform.position = Globals.positionArray[fromPosIndex - 1];
-            fromGameObject.GetComponent<DinoAction>().lookOppoSite();
+            fromGameObject.GetComponent<DinoAction>().lookOpponentSide();
 
             AudioSource.PlayClipAtPoint(pointSound, mainCamera.transform.position);
 
             // process hp
-            int attackAtk = Globals.g_DinoSelectInfos[RunningDinos[fromPosIndex].dinoIndex - 1].attackValue;
-            int defDef = Globals.g_DinoSelectInfos[RunningDinos[toPosIndex].dinoIndex - 1].defenseValue;
+            int attackValue = Globals.g_DinoSelectInfos[RunningDinos[fromPosIndex].dinoIndex - 1].attackValue;
+            int defValue = Globals.g_DinoSelectInfos[RunningDinos[toPosIndex].dinoIndex - 1].defenseValue;
 
             GameObject toGameObject = RunningDinos[toPosIndex].dinoObject;
-            int dinoHpBarResult = toGameObject.GetComponent<HPBar>().minusHPBarValue(attackAtk - defDef / 2);
+            int dinoHpBarResult = toGameObject.GetComponent<HPBar>().minusHPBarValue(attackValue - defValue / 2);
 
             if (dinoHpBarResult == 0)
             {
@@ -768,7 +768,7 @@ public partial class GameManager : MonoBehaviour
 
     private bool checkIfAllNoUseStoneCase(int excludePathIndex, int stoneType)
     {
-        int nounseCount = 0;
+        int noUseCount = 0;
 
         if (stoneType != (int)PathButtonTypeEnum.NOUSE)
         {
@@ -781,12 +781,12 @@ public partial class GameManager : MonoBehaviour
             {
                 if (pathButtonImageCounter[i] == (int)PathButtonTypeEnum.NOUSE)
                 {
-                    nounseCount++;
+                    noUseCount++;
                 }
             }
         }
 
-        if (nounseCount == (Globals.MAX_PATH_BUTTON_COUNT - 1))
+        if (noUseCount == (Globals.MAX_PATH_BUTTON_COUNT - 1))
         {
             return true;
         }
@@ -1371,63 +1371,63 @@ public partial class GameManager : MonoBehaviour
 
     private int getMovePosForCOM(int dinoPosIndex)
     {
-        List<int> tmpNeighborPostList = new List<int>();
-        List<int> retPostList = new List<int>();
+        List<int> tmpNeighborPosList = new List<int>();
+        List<int> retPosList = new List<int>();
 
-        getNeighborPosList(dinoPosIndex, tmpNeighborPostList);
+        getNeighborPosList(dinoPosIndex, tmpNeighborPosList);
 
-        foreach (int tmpPos in tmpNeighborPostList)
+        foreach (int tmpPos in tmpNeighborPosList)
         {
             if (checkPosMovable(tmpPos))
             {
-                retPostList.Add(tmpPos);
+                retPosList.Add(tmpPos);
             }
         }
 
-        if (retPostList.Count == 0)
+        if (retPosList.Count == 0)
         {
             return 0;
         }
 
         if (dinoPosIndex == 9 || dinoPosIndex == 11)
         {
-            if (retPostList.Contains(8))
+            if (retPosList.Contains(8))
             {
                 return 8;
             }
         }
         else if (dinoPosIndex == 10)
         {
-            if (retPostList.Contains(8))
+            if (retPosList.Contains(8))
             {
                 return 8;
             }
         }
         else if (dinoPosIndex == 8)
         {
-            if (retPostList.Contains(6))
+            if (retPosList.Contains(6))
             {
                 return 6;
             }
-            else if (retPostList.Contains(5))
+            else if (retPosList.Contains(5))
             {
                 return 5;
             }
-            else if (retPostList.Contains(7))
+            else if (retPosList.Contains(7))
             {
                 return 7;
             }
         }
         else if (dinoPosIndex == 5 || dinoPosIndex == 7)
         {
-            if (!retPostList.Contains(6) && retPostList.Contains(4))
+            if (!retPosList.Contains(6) && retPosList.Contains(4))
             {
                 return 4;
             }
         }
         else if (dinoPosIndex == 6)
         {
-            if (!retPostList.Contains(5) && !retPostList.Contains(7) && retPostList.Contains(4))
+            if (!retPosList.Contains(5) && !retPosList.Contains(7) && retPosList.Contains(4))
             {
                 return 4;
             }
@@ -1446,12 +1446,12 @@ public partial class GameManager : MonoBehaviour
             {
                 string objName = "Move_" + tmpInfo.fromPos + "_to_" + tmpInfo.toPos;
 
-                GameObject CursorParent = GameObject.Find("GroundCursors");
-                if (CursorParent.transform.Find(objName) == null)
+                GameObject cursorParent = GameObject.Find("GroundCursors");
+                if (cursorParent.transform.Find(objName) == null)
                 {
                     GameObject cursor = Instantiate(moveCursorPrefab) as GameObject;
 
-                    cursor.transform.parent = CursorParent.transform;
+                    cursor.transform.parent = cursorParent.transform;
                     cursor.name = objName;
 
                     Vector3 tmpPos = Globals.positionArray[tmpInfo.toPos - 1];
@@ -1497,11 +1497,11 @@ public partial class GameManager : MonoBehaviour
 
     public void finishDinoMove(int fromPosIndex, int toPosIndex)
     {
-        DinoInfo from2ToPos = RunningDinos[fromPosIndex];
-        from2ToPos.dinoPos = toPosIndex;
+        DinoInfo movedDinoInfo = RunningDinos[fromPosIndex];
+        movedDinoInfo.dinoPos = toPosIndex;
 
         RunningDinos.Remove(fromPosIndex);
-        RunningDinos.Add(toPosIndex, from2ToPos);
+        RunningDinos.Add(toPosIndex, movedDinoInfo);
 
         StartCoroutine(endTurnProcess(false));
     }
@@ -1514,12 +1514,12 @@ public partial class GameManager : MonoBehaviour
             {
                 string objName = "Magic_" + tmpInfo.fromPos + "_to_" + tmpInfo.toPos;
 
-                GameObject CursorParent = GameObject.Find("GroundCursors");
-                if (CursorParent.transform.Find(objName) == null)
+                GameObject cursorParent = GameObject.Find("GroundCursors");
+                if (cursorParent.transform.Find(objName) == null)
                 {
                     GameObject cursor = Instantiate(magicCursorPrefab) as GameObject;
 
-                    cursor.transform.parent = CursorParent.transform;
+                    cursor.transform.parent = cursorParent.transform;
                     cursor.name = objName;
 
                     Vector3 tmpPos = Globals.positionArray[tmpInfo.toPos - 1];
@@ -1791,7 +1791,7 @@ public partial class GameManager : MonoBehaviour
     {
         string popupTitle = null;
         string firstButtonText = null;
-        string scondeButtonText = null;
+        string secondButtonText = null;
 
         if (!Globals.g_MultiModeFlag || (Globals.g_MultiModeFlag && Globals.g_ServerFlag))
         {
@@ -1799,19 +1799,19 @@ public partial class GameManager : MonoBehaviour
             {
                 popupTitle = "YOU WIN";
                 firstButtonText = "REPLAY";
-                scondeButtonText = "EXIT";
+                secondButtonText = "EXIT";
             }
             else if (winIntFlag == -1)
             {
                 popupTitle = "YOU LOSE";
                 firstButtonText = "REPLAY";
-                scondeButtonText = "EXIT";
+                secondButtonText = "EXIT";
             }
             else if (winIntFlag == 0)
             {
                 popupTitle = "GAME STOPPED";
                 firstButtonText = "OK";
-                scondeButtonText = "EXIT";
+                secondButtonText = "EXIT";
             }
         }
         else
@@ -1820,19 +1820,19 @@ public partial class GameManager : MonoBehaviour
             {
                 popupTitle = "YOU WIN";
                 firstButtonText = "REPLAY";
-                scondeButtonText = "EXIT";
+                secondButtonText = "EXIT";
             }
             else if (winIntFlag == 1)
             {
                 popupTitle = "YOU LOSE";
                 firstButtonText = "REPLAY";
-                scondeButtonText = "EXIT";
+                secondButtonText = "EXIT";
             }
             else if (winIntFlag == 0)
             {
                 popupTitle = "GAME STOPPED";
                 firstButtonText = "OK";
-                scondeButtonText = "EXIT";
+                secondButtonText = "EXIT";
             }
         }
 
@@ -1840,7 +1840,7 @@ public partial class GameManager : MonoBehaviour
         {
             popUpUI.GetComponentsInChildren<Text>()[0].text = popupTitle;
             popUpUI.GetComponentsInChildren<Text>()[1].text = firstButtonText;
-            popUpUI.GetComponentsInChildren<Text>()[2].text = scondeButtonText;
+            popUpUI.GetComponentsInChildren<Text>()[2].text = secondButtonText;
         }
 
         if (!popUpUI.enabled)
@@ -1949,12 +1949,12 @@ public partial class GameManager : MonoBehaviour
 
     private void generateFireWorkEffect(int startPosIndex, int endPosIndex)
     {
-        GameObject fireFlyObj = Instantiate(FireWorkPrefab) as GameObject;
+        GameObject fireWorkObj = Instantiate(FireWorkPrefab) as GameObject;
         Vector3 startPos = Globals.positionArray[startPosIndex - 1];
         Vector3 endPos = Globals.positionArray[endPosIndex - 1];
 
-        fireFlyObj.GetComponent<MoveFireAttack>().startPos = startPos;
-        fireFlyObj.GetComponent<MoveFireAttack>().endPos = endPos;
+        fireWorkObj.GetComponent<MoveFireAttack>().startPos = startPos;
+        fireWorkObj.GetComponent<MoveFireAttack>().endPos = endPos;
 
         AudioSource.PlayClipAtPoint(fireSound, mainCamera.transform.position);
     }

@@ -69,8 +69,8 @@ public partial class Globals : MonoBehaviour {
     public static int GAME_END_DINO_COUNT = 0;
     public static int MAX_PHOTON_ROOM_COUNT = 50;
 
-    public static int SERVER_SIDE_DINO_START_POS = 1; // dinoArray[1] is start dinoArray in server side
-    public static int CLIENT_SIDE_DINO_START_POS = 9; // dinoArray[9] is start dinoArray in client side
+    public static int SERVER_SIDE_DINO_START_POS = 1; // position 1 is the first dino position on the server side
+    public static int CLIENT_SIDE_DINO_START_POS = 9; // position 9 is the first dino position on the client side
     public static int DEFAULT_LIFE_COUNTS = 5;
     public static Vector3[] positionArray = 
         {new Vector3(48, 0, -37), new Vector3(48, 0, -13), new Vector3( 48, 0,  10),

@@ -25,12 +25,12 @@ public partial class HPBar : MonoBehaviour {
 
     private void moveHPBar() {
 
-        // Set slider under dinoArray with some hight
+        // Set slider under the dino at some height
         updateCounter += 1;
         if ( dinoSlider != null && updateCounter % 30 == 0) {
-            Vector2 hpPostion = Camera.main.WorldToScreenPoint(gameObject.transform.position);
-            hpPostion.y += Screen.height / 15;
-            dinoSlider.GetComponent<RectTransform> ().transform.position = hpPostion;
+            Vector2 hpPosition = Camera.main.WorldToScreenPoint(gameObject.transform.position);
+            hpPosition.y += Screen.height / 15;
+            dinoSlider.GetComponent<RectTransform> ().transform.position = hpPosition;
             updateCounter = 0;
         }
     }
@@ -72,7 +72,7 @@ public partial class HPBar : MonoBehaviour {
                 dinoSlider.GetComponent<Slider> ().value = myHPBarValue;
                 hpValue = (int)dinoSlider.GetComponent<Slider> ().value;
             } else {
-                hpValue = 0; // dinoArray is deleted
+                hpValue = 0; // the dino is deleted
                 Destroy (dinoSlider);
                 Destroy (gameObject);
             }
@@ -91,7 +91,7 @@ public partial class HPBar : MonoBehaviour {
                 dinoSlider.GetComponent<Slider> ().value = myHPBarValue;
                 hpValue = (int)dinoSlider.GetComponent<Slider> ().value;
             } else {
-                hpValue = 0; // dinoArray is deleted
+                hpValue = 0; // the dino is deleted
                 Destroy (dinoSlider);
                 Destroy (gameObject);
             }
