@@ -80,15 +80,14 @@ public partial class DinoManager : MonoBehaviour
 		// Index 1 maps to element 0 of both the sprite array and g_DinoSelectInfos.
 		dinoImage.sprite = dinoImages [dinoIndex - 1];
 		dinoName.text = Globals.g_DinoSelectInfos [dinoIndex - 1].dinoName;
-		attackSlider.value = (float)Globals.g_DinoSelectInfos [dinoIndex - 1].attackValue;
-		magicSlider.value = (float)Globals.g_DinoSelectInfos [dinoIndex - 1].magicValue;
-		defenseSlider.value = (float)Globals.g_DinoSelectInfos [dinoIndex - 1].defenseValue;
+		attackSlider.value = Globals.g_DinoSelectInfos [dinoIndex - 1].attackValue;
+		magicSlider.value = Globals.g_DinoSelectInfos [dinoIndex - 1].magicValue;
+		defenseSlider.value = Globals.g_DinoSelectInfos [dinoIndex - 1].defenseValue;
 		if (selectedDinoList.Contains (dinoIndex)) {
 			selectToggle.isOn = true;
 		} else {
 			selectToggle.isOn = false;
 		}
-		return;
 	}
 	
 	public void backButtonFunction ()
@@ -112,8 +111,7 @@ public partial class DinoManager : MonoBehaviour
 
 	public void selectToggleFunction ()
 	{
-		bool myValue = selectToggle.isOn;
-		if (myValue == true) {
+		if (selectToggle.isOn == true) {
 			// A repeat or a fourth pick is ignored.
 			if (!selectedDinoList.Contains (dinoIndex) && selectedDinoList.Count < 3) {
 				selectedDinoList.Add (dinoIndex);
@@ -238,9 +236,7 @@ public partial class DinoManager : MonoBehaviour
 		List<DinoInfo> returnList = new List<DinoInfo> ();
 		foreach (DinoInfo d in Globals.playerDinoList) {
 			if (d.myDinoFlag == true) {
-				DinoInfo tInfo = new DinoInfo ();
-				tInfo = d;
-				returnList.Add (tInfo);
+				returnList.Add (d);
 			}
 		}
 		return returnList;

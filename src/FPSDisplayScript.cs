@@ -32,6 +32,6 @@ public class FPSDisplayScript : MonoBehaviour
 	
 	void OnGUI ()
 	{
-		GUI.Label (new Rect (20, 20, 100, 100), string.Empty + lastFPS, textStyle);
+		GUI.Label (new Rect (20, 20, 100, 100), lastFPS.ToString(), textStyle);
 	}
 }

@@ -23,7 +23,7 @@ public partial class GameManager : MonoBehaviour
     public GameObject FireWorkPrefab;
     public GameObject RockFallPrefab;
 
-    public Dictionary<int, DinoInfo> RunningDinos;
+    public Dictionary<int, DinoInfo> RunningDinos = new Dictionary<int, DinoInfo>();
     private GameObject networkManager;
 
     public Canvas playUI;
@@ -63,11 +63,6 @@ public partial class GameManager : MonoBehaviour
     private Sprite[] rightDinoImages;
 
     private bool cursorTouchedFlag;
-
-    public GameManager()
-    {
-        RunningDinos = new Dictionary<int, DinoInfo>();
-    }
 
     void Start()
     {
@@ -139,7 +134,7 @@ public partial class GameManager : MonoBehaviour
                     {
                         myTurnCounter++;
 
-                        clockText.text = myTurnCounter + string.Empty;
+                        clockText.text = myTurnCounter.ToString();
 
                         if (myTurnCounter == Globals.MAX_TURN_TIMER_COUNT)
                         {
@@ -168,7 +163,7 @@ public partial class GameManager : MonoBehaviour
 
     public void updatePlayerInfo()
     {
-        myPlayerInfoText.text = Globals.myPlayerName + "\n " + Globals.myWinCount + "  |  " + Globals.myLoseCount + string.Empty;
+        myPlayerInfoText.text = Globals.myPlayerName + "\n " + Globals.myWinCount + "  |  " + Globals.myLoseCount;
 
         // opponent info
         if (Globals.g_MultiModeFlag)
@@ -179,7 +174,7 @@ public partial class GameManager : MonoBehaviour
         {
             opPlayerInfoText.text = "ANDROID" + "\n";
         }
-        opPlayerInfoText.text += Globals.opWinCount + "  |  " + Globals.opLoseCount + string.Empty;
+        opPlayerInfoText.text += Globals.opWinCount + "  |  " + Globals.opLoseCount;
     }
 
     private void openCompassUI()
@@ -595,7 +590,7 @@ public partial class GameManager : MonoBehaviour
 
     private void updateInventoryCount()
     {
-        invtStoneCountText.text = playerStoneCount + string.Empty;
+        invtStoneCountText.text = playerStoneCount.ToString();
     }
 
     private void createDinoObject(bool myDinoFlag, DinoInfo dinoInfo)
@@ -604,7 +599,7 @@ public partial class GameManager : MonoBehaviour
 
         if (GameObject.Find("DinoModels").transform.Find(objectName) == null)
         {
-            GameObject dinoObject = Instantiate(DinoPrefabs[dinoInfo.dinoIndex - 1]) as GameObject;
+            GameObject dinoObject = Instantiate(DinoPrefabs[dinoInfo.dinoIndex - 1]);
 
             dinoObject.name = objectName;
             dinoObject.transform.position = Globals.positionArray[dinoInfo.dinoPos - 1];
@@ -613,8 +608,7 @@ public partial class GameManager : MonoBehaviour
             dinoObject.GetComponent<DinoAction>().setDinoInfo(myDinoFlag, dinoInfo);
             dinoObject.GetComponent<DinoAction>().lookOpponentSide();
 
-            DinoInfo newDinoInfo = new DinoInfo();
-            newDinoInfo = dinoInfo;
+            DinoInfo newDinoInfo = dinoInfo;
             newDinoInfo.dinoObject = dinoObject;
             RunningDinos.Add(dinoInfo.dinoPos, newDinoInfo);
         }
@@ -626,10 +620,7 @@ public partial class GameManager : MonoBehaviour
 
         if (!RunningDinos.ContainsKey(newKey))
         {
-            DinoInfo newDinoInfo = new DinoInfo();
-            newDinoInfo = dinoInfo;
-
-            RunningDinos.Add(newKey, newDinoInfo);
+            RunningDinos.Add(newKey, dinoInfo);
         }
     }
 
@@ -666,7 +657,7 @@ public partial class GameManager : MonoBehaviour
             int listSize = retPosList.Count;
             int randomGene = UnityEngine.Random.Range(1, listSize + 1);
 
-            return retPosList.ToArray()[randomGene - 1];
+            return retPosList[randomGene - 1];
         }
 
         return 0;
@@ -683,7 +674,7 @@ public partial class GameManager : MonoBehaviour
                 GameObject cursorParent = GameObject.Find("GroundCursors");
                 if (cursorParent.transform.Find(objName) == null)
                 {
-                    GameObject cursor = Instantiate(attackCursorPrefab) as GameObject;
+                    GameObject cursor = Instantiate(attackCursorPrefab);
 
                     cursor.transform.parent = cursorParent.transform;
                     cursor.name = objName;
@@ -845,7 +836,7 @@ public partial class GameManager : MonoBehaviour
         {
             nextStone = (nextStone + 1) % Globals.MAX_PATH_BUTTON_IMAGE_COUNT;
         }
-        while ((checkIfAllNoUseStoneCase(pathIndex, nextStone)) || !(checkIfMagicStonePossible(nextStone)));
+        while (checkIfAllNoUseStoneCase(pathIndex, nextStone) || !checkIfMagicStonePossible(nextStone));
 
         int afterInvCount = playerStoneCount;
         if (prevStone != nextStone)
@@ -949,8 +940,8 @@ public partial class GameManager : MonoBehaviour
 
         if (compassResultList.Count == 1)
         {
-            int fromPos = compassResultList.ToArray()[0].fromPos;
-            int toPos = compassResultList.ToArray()[0].toPos;
+            int fromPos = compassResultList[0].fromPos;
+            int toPos = compassResultList[0].toPos;
 
             // only one - action, than ready pre-processing
             switch (choosedButtonType)
@@ -1449,7 +1440,7 @@ public partial class GameManager : MonoBehaviour
                 GameObject cursorParent = GameObject.Find("GroundCursors");
                 if (cursorParent.transform.Find(objName) == null)
                 {
-                    GameObject cursor = Instantiate(moveCursorPrefab) as GameObject;
+                    GameObject cursor = Instantiate(moveCursorPrefab);
 
                     cursor.transform.parent = cursorParent.transform;
                     cursor.name = objName;
@@ -1517,7 +1508,7 @@ public partial class GameManager : MonoBehaviour
                 GameObject cursorParent = GameObject.Find("GroundCursors");
                 if (cursorParent.transform.Find(objName) == null)
                 {
-                    GameObject cursor = Instantiate(magicCursorPrefab) as GameObject;
+                    GameObject cursor = Instantiate(magicCursorPrefab);
 
                     cursor.transform.parent = cursorParent.transform;
                     cursor.name = objName;
@@ -1750,21 +1741,21 @@ public partial class GameManager : MonoBehaviour
     {
         if (Globals.g_MyTurnFlag)
         {
-            leftDinoImage.texture = leftDinoImages[(RunningDinos[fromPosIndex].dinoIndex - 1)].texture;
+            leftDinoImage.texture = leftDinoImages[RunningDinos[fromPosIndex].dinoIndex - 1].texture;
 
             if (toPosIndex > 0)
             {
-                rightDinoImage.texture = rightDinoImages[(RunningDinos[toPosIndex].dinoIndex - 1)].texture;
+                rightDinoImage.texture = rightDinoImages[RunningDinos[toPosIndex].dinoIndex - 1].texture;
             }
         }
         else
         {
             if (toPosIndex > 0)
             {
-                leftDinoImage.texture = leftDinoImages[(RunningDinos[toPosIndex].dinoIndex - 1)].texture;
+                leftDinoImage.texture = leftDinoImages[RunningDinos[toPosIndex].dinoIndex - 1].texture;
             }
 
-            rightDinoImage.texture = rightDinoImages[(RunningDinos[fromPosIndex].dinoIndex - 1)].texture;
+            rightDinoImage.texture = rightDinoImages[RunningDinos[fromPosIndex].dinoIndex - 1].texture;
         }
     }
 
@@ -1939,7 +1930,7 @@ public partial class GameManager : MonoBehaviour
 
     private void generateLighteningEffect(int posIndex)
     {
-        GameObject lighteningObj = Instantiate(LighteningPrefab) as GameObject;
+        GameObject lighteningObj = Instantiate(LighteningPrefab);
         Vector3 objPos = Globals.positionArray[posIndex - 1];
         objPos.y = 80f;
         lighteningObj.transform.position = objPos;
@@ -1949,7 +1940,7 @@ public partial class GameManager : MonoBehaviour
 
     private void generateFireWorkEffect(int startPosIndex, int endPosIndex)
     {
-        GameObject fireWorkObj = Instantiate(FireWorkPrefab) as GameObject;
+        GameObject fireWorkObj = Instantiate(FireWorkPrefab);
         Vector3 startPos = Globals.positionArray[startPosIndex - 1];
         Vector3 endPos = Globals.positionArray[endPosIndex - 1];
 
@@ -1961,7 +1952,7 @@ public partial class GameManager : MonoBehaviour
 
     private void generateRockFallEffect(int posIndex)
     {
-        GameObject rockFallObj = Instantiate(RockFallPrefab) as GameObject;
+        GameObject rockFallObj = Instantiate(RockFallPrefab);
         Vector3 startPos = Globals.positionArray[posIndex - 1];
         startPos.y = 100f;
         rockFallObj.transform.position = startPos;

@@ -100,8 +100,4 @@ public partial class Globals : MonoBehaviour {
           new DinoSelectInfo() { dinoIndex = 8, dinoName = "TRICERATOPS", attackValue = 60, magicValue = 20, defenseValue = 20},
           new DinoSelectInfo() { dinoIndex = 9, dinoName = "ANKYLO\nSAURUS", attackValue = 70, magicValue = 20, defenseValue = 10}
         };
-
-    static Globals() {
-        playerDinoList = null;
-    }
 }

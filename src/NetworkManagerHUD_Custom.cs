@@ -107,7 +107,7 @@ public partial class NetworkManagerHUD_Custom : Photon.PunBehaviour
         if (photonUseFlag == true)
         {
             Debug.Log("Joined Lobby !");
-            roomPanel1.transform.localPosition = new Vector3(0, 100, 0); ;
+            roomPanel1.transform.localPosition = new Vector3(0, 100, 0);
             RoomPanelRightButton.enabled = true;
             photonInLobbyFlag = true;
         }
@@ -233,7 +233,7 @@ public partial class NetworkManagerHUD_Custom : Photon.PunBehaviour
             {
                 string name = room.Name;
                 int plNum = room.PlayerCount;
-                string[] tokens = name.Split(new char[] { '-' });
+                string[] tokens = name.Split('-');
                 if (tokens.Length == 2)
                 {
                     int rNum;
@@ -298,7 +298,7 @@ public partial class NetworkManagerHUD_Custom : Photon.PunBehaviour
                         {
                             if (roomStatus[usingRoomNumber - 1] == 2)
                             {
-                                bool res = PhotonNetwork.JoinRoom("ROOM-" + usingRoomNumber);
+                                PhotonNetwork.JoinRoom("ROOM-" + usingRoomNumber);
                             }
                             else if (roomStatus[usingRoomNumber - 1] == 1)
                             {
@@ -446,7 +446,6 @@ public partial class NetworkManagerHUD_Custom : Photon.PunBehaviour
         {
             string msg = "MSG:END_GAME:";
             msg += winIntFlag;
-            msg += string.Empty;
             if (PhotonNetwork.connected == true && PhotonNetwork.isMasterClient == true)
             {
                 myPhotonView.RPC("ReceiveMessageRPC", PhotonTargets.Others, msg);
@@ -590,8 +589,7 @@ public partial class NetworkManagerHUD_Custom : Photon.PunBehaviour
                         {
                             continue;
                         }
-                        DinoInfo tmpData;
-                        tmpData = new DinoInfo();
+                        DinoInfo tmpData = new DinoInfo();
                         tmpData.dinoClass = values[0];
                         tmpData.dinoIndex = values[1];
                         tmpData.dinoHp = values[2];
