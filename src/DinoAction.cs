@@ -30,8 +30,8 @@ public partial class DinoAction : MonoBehaviour
 				// The attacker runs in only until it is within 15 units, so it stops short of the
 				// target square. From then on it counts ticks while playing the attack clip, and
 				// reports once the count passes MAX_ATTACK_TIME_COUNT.
-				if (Vector3.Distance (transform.position, destPos) > 15.0f) {
-					transform.position = Vector3.MoveTowards (transform.position, destPos, 50 * Time.deltaTime);
+				if (Vector3.Distance (transform.position, destPos) > Globals.c_DinoAttackDistance) {
+					transform.position = Vector3.MoveTowards (transform.position, destPos, Globals.c_DinoRunSpeed * Time.deltaTime);
 				} else {
 					attackMagicTimer++;
 					doDinoAction ("attack");
@@ -45,7 +45,7 @@ public partial class DinoAction : MonoBehaviour
 			} else if (Globals.g_PlayState == PlayStateEnum.MOVE_STATE) {
 				// Walks at 15 units per second. MoveTowards never overshoots, so the exact
 				// equality below is eventually reached.
-				transform.position = Vector3.MoveTowards (transform.position, destPos, 15 * Time.deltaTime);
+				transform.position = Vector3.MoveTowards (transform.position, destPos, Globals.c_DinoMoveSpeed * Time.deltaTime);
 				if (transform.position == destPos) {
 					doDinoAction ("idle");
 					lookOpponentSide ();

@@ -192,9 +192,9 @@ public partial class DinoManager : MonoBehaviour
 		// The host or a single player takes positions 1 to 3, and a client takes 9 to 11. For
 		// example, host picks [4, 1, 7] get positions 1, 2 and 3.
 		if ((Globals.g_MultiModeFlag == true && Globals.g_ServerFlag == true) || Globals.g_MultiModeFlag == false) {   
-			tmpPos = 1;
+			tmpPos = Globals.SERVER_SIDE_DINO_START_POS;
 		} else {
-			tmpPos = 9;
+			tmpPos = Globals.CLIENT_SIDE_DINO_START_POS;
 		}
 		foreach (int p in selectedDinoList) {
 			DinoInfo dInfo = new DinoInfo ();

@@ -72,7 +72,7 @@ public partial class GameManager : MonoBehaviour
         magicMessageCallback = new MagicMessageCallback(magicPostProcessing);
 
         // 기본 변수 init
-        pathButtonImageCounter = new int[8];
+        pathButtonImageCounter = new int[Globals.MAX_PATH_BUTTON_COUNT];
 
         // stone image
         pathImages = Resources.LoadAll<Sprite>("path_image");
@@ -1529,7 +1529,7 @@ public partial class GameManager : MonoBehaviour
         {
             updateDinoImages(fromPosIndex, toPosIndex);  // magic - use left image
 
-            int magicEffectType = 1;
+            int magicEffectType = (int)MagicEffectTypeEnum.FIRE;
 
             if (Globals.g_MultiModeFlag)
             {
@@ -1566,7 +1566,7 @@ public partial class GameManager : MonoBehaviour
         {
             updateDinoImages(fromPosIndex, toPosIndex);  // magic - use left image
 
-            int magicEffectType = 1;
+            int magicEffectType = (int)MagicEffectTypeEnum.FIRE;
 
             RunningDinos[toPosIndex].dinoObject.GetComponent<DinoAction>().magic(fromPosIndex, toPosIndex);
 
@@ -1617,7 +1617,7 @@ public partial class GameManager : MonoBehaviour
 
     private void getPosListAll(List<int> retPosList)
     {
-        for (int i = 1; i <= 11; i++)
+        for (int i = 1; i <= Globals.MAX_POSITION_COUNT; i++)
         {
             retPosList.Add(i);
         }
