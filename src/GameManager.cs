@@ -1852,12 +1852,12 @@ public partial class GameManager : MonoBehaviour
 
         string popupText = popUpUI.GetComponentsInChildren<Text>()[1].text;
 
-        if (popupText == "REPLAY")  // REPLAY
+        if (popupText == "REPLAY")
         {
             SceneManager.LoadScene("Dummy");
             SceneManager.LoadScene("Play");
         }
-        else if (popupText == "YES")  // YES
+        else if (popupText == "YES")
         {
             Globals.g_PlayOnFlag = false;
 
@@ -1880,7 +1880,7 @@ public partial class GameManager : MonoBehaviour
 
             openGameEndPopup(winIntFlag);
         }
-        else if (popupText == "OK")  // OK
+        else if (popupText == "OK")
         {
             if (Globals.g_MultiModeFlag)
             {
@@ -1907,11 +1907,11 @@ public partial class GameManager : MonoBehaviour
 
         string popupText = popUpUI.GetComponentsInChildren<Text>()[2].text;
 
-        if (popupText == "NO")  // NO
+        if (popupText == "NO")
         {
             // do nothing
         }
-        else if (popupText == "EXIT")  // EXIT
+        else if (popupText == "EXIT")
         {
             if (Globals.g_MultiModeFlag)
             {
