@@ -1761,17 +1761,12 @@ public partial class GameManager : MonoBehaviour
 
     private void openPlayOnExitPopup()
     {
-        if (popUpUI.enabled)
-        {
-            return;
-        }
-
-        popUpUI.GetComponentsInChildren<Text>()[0].text = "Quit Game ?";
-        popUpUI.GetComponentsInChildren<Text>()[1].text = "YES";
-        popUpUI.GetComponentsInChildren<Text>()[2].text = "NO";
-
         if (!popUpUI.enabled)
         {
+            popUpUI.GetComponentsInChildren<Text>()[0].text = "Quit Game ?";
+            popUpUI.GetComponentsInChildren<Text>()[1].text = "YES";
+            popUpUI.GetComponentsInChildren<Text>()[2].text = "NO";
+
             popUpUI.enabled = true;
 
             popUpUI.GetComponentInChildren<Animator>().SetBool("PopupWindow", true);
